@@ -9,7 +9,7 @@ namespace Nova.DMLayer.Common.Data
     {
         public static CommonConstValue Instance { get; } = new CommonConstValue();
 
-        public ReceiverCard ReceiverCardInstance { get; set; } = new ReceiverCard();
+        public ReceiverCard ReceiverCardInstance { get; } = new ReceiverCard();
     }
 }
 
