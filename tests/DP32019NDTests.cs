@@ -127,7 +127,7 @@ namespace DecodeChip_DP32019ND.Tests
         }
 
         [Fact]
-        public void DecodeRamTableMergesTablesCAndB()
+        public void DecodeRamTableMergesTableCThenAAndB()
         {
             IDecodeCbbInterface chip = Manual(5, 1);
             var cbb = card.ConstData.DecodeParamCBB;
