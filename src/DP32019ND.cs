@@ -114,18 +114,18 @@ namespace DecodeChip_DP32019ND
 
             List<Tuple<int, int, int>> param = new List<Tuple<int, int, int>>()
             {
-                Tuple.Create(8,1,(elinminationmode&0x04)>>2),
-                Tuple.Create(9,1,(elinminationmode&0x04)>>2),
+                Tuple.Create(8,1,(voltage&0x04)>>2),
+                Tuple.Create(9,1,(voltage&0x04)>>2),
 
-                Tuple.Create(10,1,voltage&0x01),
-                Tuple.Create(11,1,voltage&0x01),
+                Tuple.Create(10,1,elinminationmode&0x01),
+                Tuple.Create(11,1,elinminationmode&0x01),
                 
-                Tuple.Create(12,1,(elinminationmode&0x02)>>1),
-                Tuple.Create(13,1,(elinminationmode&0x02)>>1),
+                Tuple.Create(12,1,(voltage&0x02)>>1),
+                Tuple.Create(13,1,(voltage&0x02)>>1),
 
-                Tuple.Create(14,1,elinminationmode&0x01),
+                Tuple.Create(14,1,voltage&0x01),
 
-                Tuple.Create(15,1,elinminationmode&0x01)
+                Tuple.Create(15,1,voltage&0x01)
             };
             ramTable = DecodeScanboardData(bytes, param);
 

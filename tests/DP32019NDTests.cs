@@ -129,12 +129,12 @@ namespace DecodeChip_DP32019ND.Tests
         [Fact]
         public void DecodeRamTableMergesTableCThenAAndB()
         {
-            IDecodeCbbInterface chip = Manual(5, 1);
+            IDecodeCbbInterface chip = Manual(6, 1);
             var cbb = card.ConstData.DecodeParamCBB;
             cbb.DecodeRamTableA = null;
             cbb.DecodeRamTableB = null;
             cbb.ScanSwitchBaseAddr = 0;
-            var tableC = new string('0', 20) + "40404040426042608";
+            var tableC = new string('0', 20) + "40404042626260408";
 
             Assert.Null(chip.GetDecodeRamTable(null));
             Assert.Equal(38u, cbb.ScanSwitchBaseAddr);
@@ -146,7 +146,7 @@ namespace DecodeChip_DP32019ND.Tests
             Assert.Equal(38u, cbb.FirstScanSwitchBaseAddr);
             Assert.Equal(1, cbb.TimingConfigMode);
             Assert.Equal(1, cbb.DecodeParallel);
-            Assert.Equal("00000000000000000000404040404260426080" + new string('0', 26), Convert.ToHexString(bytes));
+            Assert.Equal("00000000000000000000404040426262604080" + new string('0', 26), Convert.ToHexString(bytes));
 
             cbb.BlankTime = 3;
             cbb.RowChangPointEndLabCbb = 4;
@@ -154,7 +154,7 @@ namespace DecodeChip_DP32019ND.Tests
             bytes = chip.GetDecodeRamTable(new byte[32], true);
             Assert.Equal(38u, cbb.ScanSwitchBaseAddr);
             Assert.Equal(46u, cbb.FirstScanSwitchBaseAddr);
-            Assert.Equal("00000000000000000000404040404260426080" + "000300040005" + new string('0', 14), Convert.ToHexString(bytes));
+            Assert.Equal("00000000000000000000404040426262604080" + "000300040005" + new string('0', 14), Convert.ToHexString(bytes));
         }
     }
 }
