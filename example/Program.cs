@@ -24,24 +24,24 @@ namespace Example
     {
         public static void Main(string[] args)
         {
-            // 1. The host finds the plug-in class by its attribute's chip name.
+            // The host finds the plug-in class by its attribute's chip name.
             var type = Assembly.Load("DecodeChip_DP32019ND").GetTypes().First(x => x.GetCustomAttribute<ChipPluginAttribute>()?.ChipName == "DP32019ND");
             var chip = (CodeChipAbstract)Activator.CreateInstance(type);
             dynamic view = chip;
             Console.WriteLine("Chip: " + type.GetCustomAttribute<ChipPluginAttribute>().ChipName);
 
-            // 2. Manual set-up.
+            // Manual set-up.
             chip.InitParam(TransferState.Manual);
             PrintList("Blank voltages", view.BlankVoltage_ItemSourse);
             PrintList("Blanking modes", view.EliminationMode_ItemSourse);
             PrintSelections(view);
 
-            // 3. The plug-in takes the item of its own list that has the key, as a list box's selection.
+            // The plug-in takes the item of its own list that has the key, as a list box's selection.
             view.BlankVoltage = new KeyAndValue() { Key = int.Parse(args[0]) };
             view.EliminationMode = new KeyAndValue() { Key = int.Parse(args[1]) };
             PrintSelections(view);
 
-            // 4. Packages for the card.
+            // Packages for the card.
             var requests = ((ICommunication2)chip).GetPackages<PackageRequest>();
             var blocks = ((ICommunication2)chip).GetPackages<Block>();
             if (requests == null || blocks == null) Console.WriteLine("Packages: null");
@@ -53,13 +53,13 @@ namespace Example
             var card = CommonConstValue.Instance.ReceiverCardInstance;
             Console.WriteLine("CbbPublcDecodeParam: 0x{0:X2}", card.ConstData.DecodeParam.CbbPublcDecodeParam);
 
-            // 5. Decode RAM table.
+            // Decode RAM table.
             PrintDecode(((IDecodeCbbInterface)chip).GetDecodeRamTable(new byte[32]), card);
 
             int next = 2;
             if (args.Length > next && args[next] == "--read")
             {
-                // 6. Read-back of the card's 0x200-byte area.
+                // Read-back of the card's 0x200-byte area.
                 var readParam = new CabinetConvertHelper.RecviverCardReadParam() { Address200Data = File.ReadAllBytes(args[next + 1]) };
                 ((IConvertChipReadDataFromScanBoard)chip).AnalysisChipRelatedData(readParam, ref card);
                 Console.WriteLine("Read back:");
@@ -68,7 +68,7 @@ namespace Example
             }
             if (args.Length > next && args[next] == "--smart")
             {
-                // 7. Smart set-up from the row-scan timing.
+                // Smart set-up from the row-scan timing.
                 card.ConstData.DecodeParamCBB.BlankTime = int.Parse(args[next + 1]);
                 card.ConstData.DecodeParamCBB.RowChangPointEndLabCbb = int.Parse(args[next + 2]);
                 card.ConstData.DecodeParamCBB.RowCtrlEnd = int.Parse(args[next + 3]);
@@ -80,7 +80,7 @@ namespace Example
                 PrintDecode(bytes, card);
             }
 
-            // 8. Language switch.
+            // Language switch.
             ModeBase.LangStrs["chipF_NormalModeStr"] = "Normal mode";
             ModeBase.LangStrs["Cabinet_OpenRoadDisplayEnhancedMode"] = "Open-circuit display enhanced mode";
             ConstValue.OnSwitchLanguage();
