@@ -44,9 +44,9 @@ namespace DecodeChip_DP32019ND
             {
                 // In Smart mode only the mode list is rebuilt. The previous mode is reselected by
                 // key, and the voltage list is left as it is.
-                var elimiantion = EliminationMode;
+                var previousMode = EliminationMode;
                 InitEliminationMode();
-                if (elimiantion != null) EliminationMode = EliminationMode_ItemSourse.ToList().Find(item => item.Key == elimiantion.Key);
+                if (previousMode != null) EliminationMode = EliminationMode_ItemSourse.ToList().Find(item => item.Key == previousMode.Key);
                 else EliminationMode = EliminationMode_ItemSourse[0];
             }
 
@@ -102,9 +102,9 @@ namespace DecodeChip_DP32019ND
         {
             // The defaults match the initial selections in InitItemSource: voltage index 4 and
             // mode 0.
-            int voltage = 4, elinminationmode = 0;
+            int voltage = 4, mode = 0;
             if (BlankVoltage != null) voltage = BlankVoltage.Key;
-            if (EliminationMode != null) elinminationmode = EliminationMode.Key;
+            if (EliminationMode != null) mode = EliminationMode.Key;
 
             #region 更新译码表
 
@@ -117,8 +117,8 @@ namespace DecodeChip_DP32019ND
                 Tuple.Create(8,1,(voltage&0x04)>>2),
                 Tuple.Create(9,1,(voltage&0x04)>>2),
 
-                Tuple.Create(10,1,elinminationmode&0x01),
-                Tuple.Create(11,1,elinminationmode&0x01),
+                Tuple.Create(10,1,mode&0x01),
+                Tuple.Create(11,1,mode&0x01),
                 
                 Tuple.Create(12,1,(voltage&0x02)>>1),
                 Tuple.Create(13,1,(voltage&0x02)>>1),
@@ -172,7 +172,7 @@ namespace DecodeChip_DP32019ND
         {
             // The new list holds new instances, so the old selection is kept here and matched
             // again by key.
-            KeyAndValue temp = EliminationMode;
+            KeyAndValue previousMode = EliminationMode;
             
 
             #region 消影方式
@@ -181,7 +181,7 @@ namespace DecodeChip_DP32019ND
                 new KeyAndValue(){ Key=0,Value=0,DispalyName=LangStrResource.ModeBase.GetLangStrEx("正常模式","chipF_NormalModeStr")},
                 new KeyAndValue() {Key=1,Value=1,DispalyName=LangStrResource.ModeBase.GetLangStrEx("开路显示增强模式","Cabinet_OpenRoadDisplayEnhancedMode") },
             };
-            EliminationMode = EliminationMode_ItemSourse.FirstOrDefault(x => x.Key == temp.Key);
+            EliminationMode = EliminationMode_ItemSourse.FirstOrDefault(x => x.Key == previousMode.Key);
             #endregion
         }
 
@@ -192,18 +192,18 @@ namespace DecodeChip_DP32019ND
         {
             // Returns null, not an empty list, when either selection is missing.
             if (BlankVoltage == null || EliminationMode == null) return null;
-            var value = BlankVoltage?.Key;
-            var temp = EliminationMode?.Key;
+            var voltage = BlankVoltage?.Key;
+            var mode = EliminationMode?.Key;
             var result = new List<TSource>();
 
 
             // Blank-voltage key bits 0-1 stay in place and bit 2 moves up to bit 3, leaving bit 2
             // free for the mode. Key 4 (0b100) gives 0x08; key 5 gives 0x09.
-            var param = (byte)((((value & 0x04) << 1)) | (value & 0x03));
+            var param = (byte)((((voltage & 0x04) << 1)) | (voltage & 0x03));
 
             // Bit 2 is cleared, then mode bit 0 is placed there. Voltage key 4 with mode 1 gives
             // 0x08 | 0x04 = 0x0C.
-            var displayRamParam = (byte)((param & 0xFB) | ((temp & 0x01) << 2));
+            var displayRamParam = (byte)((param & 0xFB) | ((mode & 0x01) << 2));
 
             // The packed byte is also stored on the receiver card, so other consumers see the same
             // value that is sent.
@@ -242,8 +242,8 @@ namespace DecodeChip_DP32019ND
             EliminationMode = EliminationMode_ItemSourse?.FirstOrDefault(x => x.Key == (data[0x18E] >> 2 & 0x01));
             // This reverses the packing in GetPackages: bits 0-1 are kept and bit 3 moves back
             // down to bit 2. The byte 0x0C gives voltage key 4, and bit 2 gives mode 1.
-            var temp = (byte)((data[0x18E] & 0x03) | ((data[0x18E] >> 1) & 0x04));
-            BlankVoltage = BlankVoltage_ItemSourse?.FirstOrDefault(x => x.Key == temp);
+            var voltage = (byte)((data[0x18E] & 0x03) | ((data[0x18E] >> 1) & 0x04));
+            BlankVoltage = BlankVoltage_ItemSourse?.FirstOrDefault(x => x.Key == voltage);
         }
         #endregion
 
@@ -273,19 +273,19 @@ namespace DecodeChip_DP32019ND
                 Tuple.Create(0,0,20),
 
             };
-            var decodepAtA = ProcessArray(ramTable.ToCharArray(), param);
-            receiver.ConstData.DecodeParamCBB.DecodeRamTableC = (char[])decodepAtA.Clone();
+            var decodeData = ProcessArray(ramTable.ToCharArray(), param);
+            receiver.ConstData.DecodeParamCBB.DecodeRamTableC = (char[])decodeData.Clone();
             // The base address is rounded up to an even length. A length of 21 gives 22.
-            receiver.ConstData.DecodeParamCBB.ScanSwitchBaseAddr = (uint)((decodepAtA.Length % 2) == 0 ? decodepAtA.Length : decodepAtA.Length + 1);
+            receiver.ConstData.DecodeParamCBB.ScanSwitchBaseAddr = (uint)((decodeData.Length % 2) == 0 ? decodeData.Length : decodeData.Length + 1);
             int length = receiver.ConstData.DecodeParamCBB.DecodeRamTableA == null ? 0 : receiver.ConstData.DecodeParamCBB.DecodeRamTableA.Length;
             // The same even rounding is applied to the combined length of this table and table A.
             // Table A counts as 0 when null.
-            receiver.ConstData.DecodeParamCBB.FirstScanSwitchBaseAddr = (uint)(((decodepAtA.Length + length) % 2) == 0 ? decodepAtA.Length + length : decodepAtA.Length + length + 1);
+            receiver.ConstData.DecodeParamCBB.FirstScanSwitchBaseAddr = (uint)(((decodeData.Length + length) % 2) == 0 ? decodeData.Length + length : decodeData.Length + length + 1);
             // A null or empty buffer is returned unchanged, but the DecodeParamCBB fields above
             // have already been updated.
             if (ramtable == null || ramtable.Length == 0) return ramtable;
             else
-            CopyArrayMerge(decodepAtA, receiver.ConstData.DecodeParamCBB.DecodeRamTableA, receiver.ConstData.DecodeParamCBB.DecodeRamTableB, ref ramtable);
+            CopyArrayMerge(decodeData, receiver.ConstData.DecodeParamCBB.DecodeRamTableA, receiver.ConstData.DecodeParamCBB.DecodeRamTableB, ref ramtable);
             return ramtable;
         }
 
