@@ -70,7 +70,7 @@ namespace DecodeChip_DP32019ND
                 // selection null.
                 if (value == null || blankVoltage_ItemSourse == null) return;
                 blankVoltage = BlankVoltage_ItemSourse.FirstOrDefault(x => value.Key == x.Key);
-                UpdateCabaplity();
+                UpdateRamTable();
                 RaisePropertyChanged("BlankVoltage");
             }
         }
@@ -86,7 +86,7 @@ namespace DecodeChip_DP32019ND
             {
                 if (value == null || eliminationMode_ItemSourse == null) return;
                 eliminationMode = EliminationMode_ItemSourse.FirstOrDefault(x => value.Key == x.Key);
-                UpdateCabaplity();
+                UpdateRamTable();
                 RaisePropertyChanged("EliminationMode");
             }
         }
@@ -98,7 +98,7 @@ namespace DecodeChip_DP32019ND
         #region private 
 
 
-        private void UpdateCabaplity()
+        private void UpdateRamTable()
         {
             // The defaults match the initial selections in InitItemSource: voltage index 4 and
             // mode 0.
@@ -146,7 +146,7 @@ namespace DecodeChip_DP32019ND
                 blankingvoltageDatas.Add(new KeyAndValue() { Key = i, Value = i, DispalyName = displaystr });
             }
             BlankVoltage_ItemSourse = new ObservableCollection<KeyAndValue>(blankingvoltageDatas);
-            // Index 4 (2.75V) is the default and matches the fallback voltage in UpdateCabaplity.
+            // Index 4 (2.75V) is the default and matches the fallback voltage in UpdateRamTable.
             BlankVoltage = BlankVoltage_ItemSourse[4];
             #endregion
 
@@ -264,7 +264,7 @@ namespace DecodeChip_DP32019ND
 
             // The bytes for ramTable are rebuilt from the current selections before the table is
             // processed.
-            UpdateCabaplity();
+            UpdateRamTable();
             receiver.ConstData.DecodeParamCBB.TimingConfigMode = 1;
             receiver.ConstData.DecodeParamCBB.DecodeParallel = 1;
 
