@@ -192,14 +192,14 @@ namespace DecodeChip_DP32019ND
         {
             // Returns null, not an empty list, when either selection is missing.
             if (BlankVoltage == null || EliminationMode == null) return null;
-            var voltage = BlankVoltage?.Key;
-            var mode = EliminationMode?.Key;
+            var voltage = BlankVoltage.Key;
+            var mode = EliminationMode.Key;
             var result = new List<TSource>();
 
 
             // Blank-voltage key bits 0-1 stay in place and bit 2 moves up to bit 3, leaving bit 2
             // free for the mode. Key 4 (0b100) gives 0x08; key 5 gives 0x09.
-            var param = (byte)((((voltage & 0x04) << 1)) | (voltage & 0x03));
+            var param = ((voltage & 0x04) << 1) | (voltage & 0x03);
 
             // Bit 2 is cleared, then mode bit 0 is placed there. Voltage key 4 with mode 1 gives
             // 0x08 | 0x04 = 0x0C.
@@ -242,7 +242,7 @@ namespace DecodeChip_DP32019ND
             EliminationMode = EliminationMode_ItemSourse?.FirstOrDefault(x => x.Key == (data[0x18E] >> 2 & 0x01));
             // This reverses the packing in GetPackages: bits 0-1 are kept and bit 3 moves back
             // down to bit 2. The byte 0x0C gives voltage key 4, and bit 2 gives mode 1.
-            var voltage = (byte)((data[0x18E] & 0x03) | ((data[0x18E] >> 1) & 0x04));
+            var voltage = (data[0x18E] & 0x03) | ((data[0x18E] >> 1) & 0x04);
             BlankVoltage = BlankVoltage_ItemSourse?.FirstOrDefault(x => x.Key == voltage);
         }
         #endregion
