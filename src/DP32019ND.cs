@@ -46,7 +46,7 @@ namespace DecodeChip_DP32019ND
                 // key, and the voltage list is left as it is.
                 var previousMode = EliminationMode;
                 InitEliminationMode();
-                if (previousMode != null) EliminationMode = EliminationMode_ItemSourse.ToList().Find(item => item.Key == previousMode.Key);
+                if (previousMode != null) EliminationMode = EliminationMode_ItemSourse.FirstOrDefault(item => item.Key == previousMode.Key);
                 else EliminationMode = EliminationMode_ItemSourse[0];
             }
 
